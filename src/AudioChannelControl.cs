@@ -96,6 +96,9 @@ namespace GarvoBex
         {
             InitializeComponent();
 
+            // grow with the scaled children: Mono scales them but keeps the designer size
+            AutoSize = true;
+
             ControlUtils.DisableMouseWheel(comboBox_Source);
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO.Ports;
 using Newtonsoft.Json;
 
@@ -272,6 +273,40 @@ namespace GarvoBex
 
             GenWavFile = false;
             Config = new SampleConfig();
+        }
+    }
+
+    /// <summary>
+    /// The chips listed in Chip.json.
+    /// </summary>
+    [Serializable]
+    public class ChipSettings
+    {
+        public List<ChipInfo> Chips { get; set; }
+
+        [JsonIgnore]
+        public int Count
+        {
+            get { return Chips.Count; }
+        }
+
+        public ChipInfo this[int index]
+        {
+            get { return Chips[index]; }
+        }
+
+        public ChipSettings()
+        {
+            Chips = new List<ChipInfo>();
+        }
+
+        public ChipSettings(ChipSettings settings)
+        {
+            Chips = new List<ChipInfo>();
+            foreach (ChipInfo chip in settings.Chips)
+            {
+                Chips.Add(new ChipInfo(chip));
+            }
         }
     }
 }
