@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -22,6 +23,12 @@ namespace GarvoBex.Tests
         public DialogResult Answer = DialogResult.OK;
         public MainForm Form;
 
+        static WindowHarness()
+        {
+            // the test runner's threads and the window's workers must not wait for pool threads
+            ThreadPool.SetMinThreads(32, 32);
+        }
+
         public WindowHarness()
         {
             Folder = Path.Combine(Path.GetTempPath(), "garvobex-" + Guid.NewGuid().ToString("N"));
@@ -35,16 +42,17 @@ namespace GarvoBex.Tests
         }
 
         /// <summary>
-        /// Opens the window, runs the body on its UI thread, then closes it.
+        /// Opens the window, runs the body on the UI thread, then closes it. All windows share one
+        /// UI thread, as Mono's WindowsFormsSynchronizationContext posts to the first one.
         /// </summary>
         public void Run(Action<WindowHarness> body, bool close = true)
         {
             Exception failure = null;
-            Thread thread = new Thread(() =>
+            ManualResetEvent done = new ManualResetEvent(false);
+            UiQueue.Add(() =>
             {
                 try
                 {
-                    SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                     Environment.CurrentDirectory = Folder;
                     using (System.Windows.Forms.Timer answerer = new System.Windows.Forms.Timer())
                     {
@@ -54,26 +62,50 @@ namespace GarvoBex.Tests
                         Form = new MainForm();
                         Form.Show();
                         Pump(200);
-                        body(this);
-                        if (close)
+                        try
                         {
-                            Form.Close();
+                            body(this);
                         }
-                        Form.Dispose();
+                        finally
+                        {
+                            if (close)
+                            {
+                                Form.Close();
+                            }
+                            Form.Dispose();
+                        }
                     }
                 }
                 catch (Exception ex)
                 {
                     failure = ex;
                 }
+                done.Set();
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+            done.WaitOne();
             if (failure != null)
             {
                 throw new Exception("UI thread failed", failure);
             }
+        }
+
+        private static readonly BlockingCollection<Action> UiQueue = StartUiThread();
+
+        private static BlockingCollection<Action> StartUiThread()
+        {
+            BlockingCollection<Action> queue = new BlockingCollection<Action>();
+            Thread thread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                foreach (Action action in queue.GetConsumingEnumerable())
+                {
+                    action();
+                }
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return queue;
         }
 
         private void AnswerDialogs()

@@ -162,14 +162,14 @@ namespace GarvoBex.ChipDevice
                 {
                     payload[i] = audio.Dequeue();
                 }
-                Send(PrivevioProtocol.TypeData, ++seq, payload);
 
-                // pace at the data rate
-                int ahead = (int)(seq * (double)mPayloadLength * 1000 / bytesPerSecond - watch.ElapsedMilliseconds);
+                // pace at the data rate: a packet goes once its audio would have been captured
+                int ahead = (int)((seq + 1) * (double)mPayloadLength * 1000 / bytesPerSecond - watch.ElapsedMilliseconds);
                 if (ahead > 0)
                 {
                     Thread.Sleep(ahead);
                 }
+                Send(PrivevioProtocol.TypeData, ++seq, payload);
             }
             Print("streamed {0} packets", seq);
         }
