@@ -11,7 +11,7 @@ namespace GarvoBex.Tests
     /// </summary>
     public class RecordTests
     {
-        private const string Port = "/dev/ttyUSB7";
+        public const string Port = "/dev/ttyUSB7";
 
         public static void RecordSettings(RtSettings s)
         {
