@@ -20,17 +20,6 @@ namespace System.Management
 
     public class EventArrivedEventArgs : EventArgs
     {
-        internal EventArrivedEventArgs(string eventClass, string device)
-        {
-            EventClass = eventClass;
-            Device = device;
-        }
-
-        /// __InstanceCreationEvent or __InstanceDeletionEvent
-        public string EventClass { get; private set; }
-
-        /// the device node that appeared or went
-        public string Device { get; private set; }
     }
 
     public delegate void EventArrivedEventHandler(object sender, EventArrivedEventArgs e);
@@ -57,14 +46,13 @@ namespace System.Management
             Match within = Regex.Match(query, @"\bWITHIN\s+(\d+(\.\d+)?)", RegexOptions.IgnoreCase);
             double seconds = within.Success ? double.Parse(within.Groups[1].Value, Globalization.CultureInfo.InvariantCulture) : 1.0;
             bool creation = query.IndexOf("__InstanceCreationEvent", StringComparison.OrdinalIgnoreCase) >= 0;
-            string eventClass = creation ? "__InstanceCreationEvent" : "__InstanceDeletionEvent";
 
             mDevices = ListDevices();
             int period = (int)(seconds * 1000);
-            mTimer = new Timer(state => Poll(creation, eventClass), null, period, period);
+            mTimer = new Timer(state => Poll(creation), null, period, period);
         }
 
-        private void Poll(bool creation, string eventClass)
+        private void Poll(bool creation)
         {
             HashSet<string> devices = ListDevices();
             HashSet<string> changed = new HashSet<string>(creation ? devices : mDevices);
@@ -78,7 +66,7 @@ namespace System.Management
                 {
                     if (handler != null)
                     {
-                        handler(this, new EventArrivedEventArgs(eventClass, device));
+                        handler(this, new EventArrivedEventArgs());
                     }
                 }
                 catch (Exception)
