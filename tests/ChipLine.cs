@@ -37,6 +37,7 @@ namespace GarvoBex.Tests
                 mDevice.BeginOutputReadLine();
                 if (!WaitFor(() => Output.Contains("[chip] chip"), 10000))
                 {
+                    Dispose();
                     throw new Exception("the chip stand-in did not start");
                 }
             }

@@ -129,7 +129,6 @@ namespace GarvoBex.Tests
             {
                 window.Run(w =>
                 {
-                    ComboBox source1 = StartTests.SourceBox(w.Get<AudioChannelControl>("audioChannelControl1"));
                     ComboBox source2 = StartTests.SourceBox(w.Get<AudioChannelControl>("audioChannelControl2"));
                     Action<string, Action> expect = (warning, change) =>
                     {

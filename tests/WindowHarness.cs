@@ -45,7 +45,7 @@ namespace GarvoBex.Tests
         /// Opens the window, runs the body on the UI thread, then closes it. All windows share one
         /// UI thread, as Mono's WindowsFormsSynchronizationContext posts to the first one.
         /// </summary>
-        public void Run(Action<WindowHarness> body, bool close = true)
+        public void Run(Action<WindowHarness> body)
         {
             Exception failure = null;
             ManualResetEvent done = new ManualResetEvent(false);
@@ -68,10 +68,7 @@ namespace GarvoBex.Tests
                         }
                         finally
                         {
-                            if (close)
-                            {
-                                Form.Close();
-                            }
+                            Form.Close();
                             Form.Dispose();
                         }
                     }
