@@ -124,15 +124,15 @@ namespace GarvoBex
             // Initalize Combox
             //
             comboBox_Source.Items.Clear();
-            // UNUSED always comes first; mic items are numbered from 1, and a zero count adds
+            // UNUSED always comes first; mic items are numbered from 0, and a zero count adds
             // none.
             comboBox_Source.Items.Add(AudioSource.UNUSED.ToString());
-            for (int i = 1; i <= chipInfo.AmicNum; i++)
+            for (int i = 0; i < chipInfo.AmicNum; i++)
             {
                 comboBox_Source.Items.Add(string.Format("AMIC{0}", i));
             }
 
-            for (int i = 1; i <= chipInfo.DmicNum; i++)
+            for (int i = 0; i < chipInfo.DmicNum; i++)
             {
                 comboBox_Source.Items.Add(string.Format("DMIC{0}", i));
             }

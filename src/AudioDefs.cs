@@ -18,22 +18,22 @@ namespace GarvoBex
     /// </summary>
     public enum AudioSource
     {
-        AMIC1 = 0,
+        AMIC0 = 0,
+        AMIC1,
         AMIC2,
         AMIC3,
         AMIC4,
         AMIC5,
         AMIC6,
         AMIC7,
-        AMIC8,
-        DMIC1 = 0x10,
+        DMIC0 = 0x10,
+        DMIC1,
         DMIC2,
         DMIC3,
         DMIC4,
         DMIC5,
         DMIC6,
         DMIC7,
-        DMIC8,
         UNUSED = 0xFFFF
     }
 

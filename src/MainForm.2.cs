@@ -350,7 +350,7 @@ namespace GarvoBex
             "48000",
             "88200",
             "96000",
-            "174000",
+            "176400",
             "192000"});
             this.comboBox_SampleRate.Location = new System.Drawing.Point(140, 27);
             this.comboBox_SampleRate.Name = "comboBox_SampleRate";

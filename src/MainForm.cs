@@ -580,6 +580,7 @@ namespace GarvoBex
             SampleConfig config = new SampleConfig();
             try
             {
+                config.DeviceType = mSettings.Config.DeviceType;
                 config.SampleRate = uint.Parse(comboBox_SampleRate.Text);
                 config.Format = (PcmFormat)Enum.Parse(typeof(PcmFormat), comboBox_Format.SelectedItem.ToString());
                 config.ChannelCount = (ushort)numericUpDown_Channels.Value;
@@ -1694,6 +1695,10 @@ namespace GarvoBex
 
             // stop HTTPD
             StopHttpd();
+
+            // stop COM port detection, whose events would invoke on the closed form
+            mComPortAttachWatcher.Stop();
+            mComPortDetachWatcher.Stop();
         }
 
         private void comboBox_ComPort_DropDownClosed(object sender, EventArgs e)
@@ -1965,7 +1970,7 @@ namespace GarvoBex
                 {
                     if (this.CheckAndCopyAudioFile(files[i]))
                     {
-                        urls[i] = string.Format("http://{0}/media/{1}", ip_address, Path.GetFileName(files[i]));
+                        urls[i] = string.Format("http://{0}/media/{1}", ip_address, Uri.EscapeDataString(Path.GetFileName(files[i])));
                     }
                     else
                     {
@@ -1982,14 +1987,18 @@ namespace GarvoBex
             {
                 if (this.CheckAndCopyAudioFile(files[0]))
                 {
-                    e.Result = string.Format("http://{0}/media/{1}", ip_address, Path.GetFileName(files[0]));
+                    e.Result = string.Format("http://{0}/media/{1}", ip_address, Uri.EscapeDataString(Path.GetFileName(files[0])));
                 }
             }
         }
 
         private void backgroundWorker_FileCopy_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Result != null)
+            if (e.Error != null)
+            {
+                this.HandleAlarm(AlarmLevel.Error, "Fail to publish audio files to HTTPD, please check it!\n{0}", e.Error.Message);
+            }
+            else if (e.Result != null)
             {
                 String url = e.Result as string;
                 textBox_AudioFile.Text = url;

@@ -74,6 +74,14 @@ namespace GarvoBex.Tests
                 Assert.True(WindowHarness.WaitFor(() => !copy.IsBusy && w.Dialogs.Count > 0, 5000));
                 Assert.StartsWith("Error: Fail to copy file " + c, w.Dialogs[0]);
                 Assert.Equal(url, box.Text);
+
+                // a playlist that cannot be written is an alarm, not a crash
+                w.Dialogs.Clear();
+                Process.Start("ln", "-sf /nonexistent/index.m3u " + Path.Combine(w.Folder, "Apache24", "htdocs", "media", "index.m3u")).WaitForExit();
+                copy.RunWorkerAsync(new[] { a, b });
+                Assert.True(WindowHarness.WaitFor(() => !copy.IsBusy && w.Dialogs.Count > 0, 5000));
+                Assert.StartsWith("Error: Fail to publish audio files to HTTPD", w.Dialogs[0]);
+                Assert.Equal(url, box.Text);
             });
         }
 

@@ -22,9 +22,9 @@ namespace GarvoBex.Tests
             Assert.False(isRef);
             Assert.False(AudioUtils.IsSourceValid(65535u));
 
-            uint dmic = AudioUtils.EncodeAudioSource(AudioSource.DMIC8, true);
+            uint dmic = AudioUtils.EncodeAudioSource(AudioSource.DMIC7, true);
             AudioUtils.DecodeAudioSource(dmic, out source, out isRef);
-            Assert.Equal(AudioSource.DMIC8, source);
+            Assert.Equal(AudioSource.DMIC7, source);
             Assert.True(isRef && AudioUtils.IsRef(dmic) && AudioUtils.IsSourceValid(dmic));
             Assert.False(AudioUtils.IsRef(AudioUtils.EncodeAudioSource(AudioSource.AMIC1, false)));
             // REF on an unused channel is still no source

@@ -28,7 +28,9 @@ namespace GarvoBex.Tests
                 Assert.NotNull(w.Form.Icon);
                 Assert.True(File.Exists(Path.Combine(w.Folder, "Settings.json")));
                 ComboBox sources = SourceBox(w.Get<AudioChannelControl>("audioChannelControl1"));
-                Assert.Equal(new object[] { "UNUSED", "AMIC1", "AMIC2", "AMIC3", "AMIC4", "AMIC5", "DMIC1", "DMIC2", "DMIC3", "DMIC4", "DMIC5", "DMIC6", "DMIC7", "DMIC8" }, sources.Items.Cast<object>().ToArray());
+                Assert.Equal(new object[] { "UNUSED", "AMIC0", "AMIC1", "AMIC2", "AMIC3", "AMIC4", "DMIC0", "DMIC1", "DMIC2", "DMIC3", "DMIC4", "DMIC5", "DMIC6", "DMIC7" }, sources.Items.Cast<object>().ToArray());
+                sources.SelectedIndex = sources.Items.Count - 1;
+                Assert.Equal((uint)AudioSource.DMIC7, w.Get<AudioChannelControl>("audioChannelControl1").Source);
                 Assert.True(w.Get<Button>("button_Record").Enabled);
             });
             // only the HTTPD alarm, as no Apache24 is here
@@ -73,6 +75,10 @@ namespace GarvoBex.Tests
                 Assert.Equal("576", w.Get<TextBox>("textBox_DataRate").Text);
                 w.Get<ComboBox>("comboBox_SampleRate").SelectedItem = "16000";
                 Assert.Equal("192", w.Get<TextBox>("textBox_DataRate").Text);
+                ComboBox sampleRate = w.Get<ComboBox>("comboBox_SampleRate");
+                sampleRate.SelectedIndex = sampleRate.Items.Count - 2;
+                Assert.Equal("2116", w.Get<TextBox>("textBox_DataRate").Text);
+                sampleRate.SelectedItem = "16000";
                 w.Get<NumericUpDown>("numericUpDown_Channels").Value = 5;
                 Assert.Equal("320", w.Get<TextBox>("textBox_DataRate").Text);
                 for (int channel = 1; channel <= 8; channel++)

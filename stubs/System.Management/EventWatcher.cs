@@ -52,6 +52,15 @@ namespace System.Management
             mTimer = new Timer(state => Poll(creation), null, period, period);
         }
 
+        public void Stop()
+        {
+            if (mTimer != null)
+            {
+                mTimer.Dispose();
+                mTimer = null;
+            }
+        }
+
         private void Poll(bool creation)
         {
             HashSet<string> devices = ListDevices();
