@@ -1197,11 +1197,7 @@ namespace GarvoBex
 
         private void StopHttpd()
         {
-            // config info
-            string apache_root = Path.Combine(Environment.CurrentDirectory, ApachePath);
-
-            // This is a relative path that resolves against the process current directory, the
-            // same base as apache_root.
+            // This is a relative path that resolves against the process current directory.
             string httpd_cmd = Path.Combine(ApachePath, "bin", "httpd.exe");
             if (!File.Exists(httpd_cmd))
             {
@@ -1351,7 +1347,7 @@ namespace GarvoBex
             }
 
             bool success = true;
-            string uninjstall_reason = null;
+            string fail_reason = null;
 
             for (int i = 0; i < 3; i++)
             {
@@ -1375,9 +1371,9 @@ namespace GarvoBex
                 catch (Exception e)
                 {
                     success = false;
-                    if (uninjstall_reason == null)
+                    if (fail_reason == null)
                     {
-                        uninjstall_reason = e.Message;
+                        fail_reason = e.Message;
                     }
                 }
                 finally
@@ -1399,7 +1395,7 @@ namespace GarvoBex
 
             if (!success)
             {
-                this.HandleAlarm(AlarmLevel.Error, "Fail to start HTTPD: {0}!", uninjstall_reason);
+                this.HandleAlarm(AlarmLevel.Error, "Fail to start HTTPD: {0}!", fail_reason);
             }
 
             return success;
