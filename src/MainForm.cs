@@ -273,7 +273,7 @@ namespace GarvoBex
 
             if (candidates.Count == 1)
             {
-                ip_address = string.Copy(candidates[0]);
+                ip_address = candidates[0];
             }
             else if (candidates.Count > 1)
             {
@@ -282,14 +282,14 @@ namespace GarvoBex
                 {
                     if (string.Equals(candidate, mSettings.IpAddress))
                     {
-                        ip_address = string.Copy(candidate);
+                        ip_address = candidate;
                         break;
                     }
                 }
 
                 if (ip_address == null)
                 {
-                    ip_address = string.Copy(candidates[0]);
+                    ip_address = candidates[0];
                 }
             }
             else
@@ -379,7 +379,7 @@ namespace GarvoBex
 
             // A saved count outside the control's range falls back to the minimum, because setting
             // Value out of range would throw.
-            if ((decimal)config.ChannelCount >= numericUpDown_Channels.Minimum && (decimal)config.ChannelCount <= numericUpDown_Channels.Maximum)
+            if (config.ChannelCount >= numericUpDown_Channels.Minimum && config.ChannelCount <= numericUpDown_Channels.Maximum)
             {
                 numericUpDown_Channels.Value = config.ChannelCount;
             }
@@ -612,7 +612,7 @@ namespace GarvoBex
             // Usable payload bytes per millisecond, which is the same number as KB/s, for a UART
             // frame of one start bit, the data bits and the stop bits. Example: 2000000 baud, 8
             // data bits and 1 stop bit give 2000000 * 8 / 10 / 8 / 1000 = 200.
-            double baud_byte_per_ms = (double)(baudrate * mSettings.SerialDataBits / (1.0f + mSettings.SerialDataBits + stop) / 8.0f / 1000.0f);
+            double baud_byte_per_ms = baudrate * mSettings.SerialDataBits / (1.0f + mSettings.SerialDataBits + stop) / 8.0f / 1000.0f;
             // DataRateThreshold is a percentage. With 80, the 200 above becomes a limit of 160
             // KB/s.
             double baud_byte_per_ms_limit = baud_byte_per_ms * mSettings.DataRateThreshold / 100.0f;
@@ -620,7 +620,7 @@ namespace GarvoBex
             uint data_rate = AudioUtils.GetDataRate(config.Format, config.ChannelCount, config.SampleRate);
             // Integer division truncates, so 160999 B/s becomes 160 and still passes a limit of
             // 160.
-            uint data_rate_kb = (uint)(data_rate / 1000);
+            uint data_rate_kb = data_rate / 1000;
             if (data_rate_kb > baud_byte_per_ms_limit)
             {
                 HandleAlarm(AlarmLevel.Warning, "Data rate exceeds the baudrate limit ({0} KB/s), please adjust the settings.", Math.Round(baud_byte_per_ms_limit, 1));
@@ -1028,10 +1028,7 @@ namespace GarvoBex
 
         private string GetTimeStamp()
         {
-            DateTime t = DateTime.Now;
-            // DateTime.Now is already local time, so ToLocalTime returns it unchanged.
-            t = t.ToLocalTime();
-            return t.ToString("yyyy-MM-dd HH:mm:ss");
+            return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         }
 
         private void HandleUpdateRecordTime()
@@ -1101,11 +1098,7 @@ namespace GarvoBex
         /// </summary>
         private double GetElapsedSeconds(System.DateTime lastTime)
         {
-            TimeSpan s = new TimeSpan(lastTime.Ticks);
-            TimeSpan t = new TimeSpan(DateTime.Now.Ticks);
-
-            TimeSpan u = s.Subtract(t).Duration();
-            return u.TotalSeconds;
+            return (lastTime - DateTime.Now).Duration().TotalSeconds;
         }
 
         /// <summary>
@@ -1132,7 +1125,7 @@ namespace GarvoBex
                 new_settings.SerialBaudRate = int.Parse(comboBox_BaudRate.SelectedItem.ToString());
 
                 new_settings.Config = GetSampleConfig();
-                new_settings.TestMode = checkBox_Playback.Checked == true ? AudioTestMode.RecordAndPlay : AudioTestMode.RecordOnly;
+                new_settings.TestMode = checkBox_Playback.Checked ? AudioTestMode.RecordAndPlay : AudioTestMode.RecordOnly;
 
                 new_settings.PlaybackURL = textBox_AudioFile.Text;
                 new_settings.PlaybackVolume = trackBar_Volume.Value;
@@ -1483,7 +1476,7 @@ namespace GarvoBex
                         {
                             // A URL is passed only when HTTPD started. Otherwise the user can
                             // continue, and the recording runs with play_url left null.
-                            play_url = string.Copy(textBox_AudioFile.Text);
+                            play_url = textBox_AudioFile.Text;
                         }
                         else
                         {
@@ -1756,7 +1749,7 @@ namespace GarvoBex
             // Example name: yyyyMMdd_HHmmss_PCM_16_BIT_CH9_48000.wav, built from the local start
             // time, format, channel count and sample rate.
             string fileName = string.Format("{0}_{1}_CH{2}_{3}.{4}",
-                                            DateTime.Now.ToLocalTime().ToString("yyyyMMdd_HHmmss"),
+                                            DateTime.Now.ToString("yyyyMMdd_HHmmss"),
                                             config.Format.ToString(),
                                             config.ChannelCount,
                                             config.SampleRate,
@@ -1996,8 +1989,7 @@ namespace GarvoBex
             }
             else if (e.Result != null)
             {
-                String url = e.Result as string;
-                textBox_AudioFile.Text = url;
+                textBox_AudioFile.Text = e.Result as string;
             }
         }
 
