@@ -136,8 +136,8 @@ namespace GarvoBex
             Channels = new uint[MaxChannelCount];
             for (int i = 0; i < MaxChannelCount; i++)
             {
-                // Every slot starts at 65535, including the slots beyond ChannelCount.
-                Channels[i] = 65535u;
+                // Every slot starts UNUSED, including the slots beyond ChannelCount.
+                Channels[i] = (uint)AudioSource.UNUSED;
             }
         }
 
@@ -267,8 +267,7 @@ namespace GarvoBex
             SerialRxBufferLength = 32 * 1024;
             // 4194304 bytes.
             DataBufferLength = 4 * 1024 * 1024;
-            // The largest 32-bit unsigned value, 2^32 - 1.
-            MaxRxDataLength = 4294967295ul;
+            MaxRxDataLength = uint.MaxValue;
             PlaybackVolume = 50;
 
             GenWavFile = false;
