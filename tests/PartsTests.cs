@@ -6,8 +6,8 @@ using Xunit;
 namespace GarvoBex.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: source encoding, data rate, packets, the ring buffer, the WAV
-    /// header.
+    /// The rules that recording rests on: source encoding, data rate, packets, the ring buffer,
+    /// the WAV header.
     /// </summary>
     public class PartsTests
     {

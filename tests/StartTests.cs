@@ -9,7 +9,7 @@ using Xunit;
 namespace GarvoBex.Tests
 {
     /// <summary>
-    /// The main window's own jobs.
+    /// The main window at start, and its settings controls.
     /// </summary>
     public class StartTests
     {
