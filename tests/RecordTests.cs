@@ -13,7 +13,7 @@ namespace GarvoBex.Tests
     {
         public const string Port = "/dev/ttyUSB7";
 
-        public static void RecordSettings(RtSettings s)
+        internal static void RecordSettings(RtSettings s)
         {
             s.SerialPort = Port;
             s.SerialBaudRate = 4000000;
@@ -27,7 +27,7 @@ namespace GarvoBex.Tests
         /// Clicks Record, lets the chip stream for a while, runs during, clicks Stop, and waits for
         /// the summary.
         /// </summary>
-        public static void Record(WindowHarness w, Action during = null)
+        internal static void Record(WindowHarness w, Action during = null)
         {
             Button record = w.Get<Button>("button_Record");
             record.PerformClick();
