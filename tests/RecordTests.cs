@@ -59,11 +59,17 @@ namespace GarvoBex.Tests
                 });
             }
 
-            int packets = int.Parse(Regex.Match(log, @"Total packets: (\d+)").Groups[1].Value);
-            Assert.True(packets > 50, log);
-            Assert.Contains("Missed packets: 0\nFormat errors: 0\nChecksum errors: 0", log);
+            // packets that come before the file is made are dropped, so a gap may show from SEQ 1 only
+            Match summary = Regex.Match(log, @"Total packets: (\d+)\nMissed packets: (\d+)\nFormat errors: 0\nChecksum errors: 0");
+            Assert.True(summary.Success, log);
+            int written = int.Parse(summary.Groups[1].Value) - int.Parse(summary.Groups[2].Value);
+            Assert.True(written > 50, log);
+            foreach (Match gap in Regex.Matches(log, @"SEQ (\d+)\S*# missed"))
+            {
+                Assert.Equal("1", gap.Groups[1].Value);
+            }
             string[] files = Directory.GetFiles(Path.Combine(window.Folder, "record"), "*_PCM_16_BIT_CH3_48000.pcm");
-            Assert.Equal(packets * 2048L, new FileInfo(Assert.Single(files)).Length);
+            Assert.Equal(written * 2048L, new FileInfo(Assert.Single(files)).Length);
         }
 
         [Fact]
